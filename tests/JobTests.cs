@@ -1,11 +1,14 @@
 using System;
 using System.Configuration;
+using System.Drawing;
 using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Web.WebView2.WinForms;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -16,6 +19,8 @@ namespace mwBigScrean.Tests
     {
         // One UI thread with its message loop, as Program's Application.Run gives Form1.
         static readonly Control ui = StartUiThread();
+        // HttpHelper's port is fixed, so the first-start form (which starts it) is made once.
+        static readonly Lazy<Form1> settingsForm = new Lazy<Form1>(() => Show(null, null));
 
         static Control StartUiThread()
         {
@@ -48,6 +53,25 @@ namespace mwBigScrean.Tests
             return form;
         }
 
+        static string SettingsHtml()
+        {
+            using (var reader = new StreamReader(typeof(Form1).Assembly.GetManifestResourceStream("mwBigScrean.www.settings.html")))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        static string Get(string path, string userAgent, out string contentType)
+        {
+            using (var client = new WebClient { Encoding = Encoding.UTF8 })
+            {
+                client.Headers["User-Agent"] = userAgent;
+                string body = client.DownloadString("http://127.0.0.1:17878" + path);
+                contentType = client.ResponseHeaders["Content-Type"];
+                return body;
+            }
+        }
+
         static void Serve(HttpListener listener, Action<string> userAgent)
         {
             listener.GetContextAsync().ContinueWith(t =>
@@ -58,6 +82,43 @@ namespace mwBigScrean.Tests
                 t.Result.Response.Close();
                 Serve(listener, userAgent);
             });
+        }
+
+        [Fact]
+        public void FirstStartShowsSettingsPageFromHttpHelper()
+        {
+            Assert.Equal(SettingsHtml(), OnUi(() => settingsForm.Value.Controls[0].Text));
+        }
+
+        [Fact]
+        public void HttpHelperServesEmbeddedFilesOnlyToZglerp()
+        {
+            Assert.NotNull(settingsForm.Value);
+            string contentType;
+            Assert.Equal("", Get("/", "Mozilla/5.0", out contentType));
+            Assert.Equal("", Get("/missing.html", "zglerp", out contentType));
+            Assert.Equal(SettingsHtml(), Get("/", "zglerp", out contentType));
+            Assert.Equal("text/html", contentType);
+        }
+
+        [Fact]
+        public void BridgeChoosesScreenAndSavesUrl()
+        {
+            Form1 form = settingsForm.Value;
+            var bridge = (Bridge)OnUi(() => ((WebView2)form.Controls[0]).CoreWebView2.HostObjects["bridge"]);
+            OnUi(() => form.Location = new Point(5000, 5000));
+            OnUi(() => { bridge.checkScreen(0); return 0; });
+            Assert.True(Screen.AllScreens[0].Bounds.Contains(OnUi(() => form.Bounds)));
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Assert.Equal("0", config.AppSettings.Settings["screenIndex"].Value);
+
+            // On this machine StartupPath has no backslash, so the Run value is named by the whole path.
+            RegistryKey run = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
+            run.DeleteValue(Application.StartupPath, false);
+            bridge.setUrl("http://127.0.0.1:17879/");
+            config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Assert.Equal("http://127.0.0.1:17879/", config.AppSettings.Settings["url"].Value);
+            Assert.Equal(Application.StartupPath + "\\mwBigScrean.exe", run.GetValue(Application.StartupPath));
         }
 
         [Fact]
