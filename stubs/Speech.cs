@@ -13,13 +13,11 @@ namespace Microsoft.CognitiveServices.Speech
 
     public class SpeechConfig
     {
-        public string SubscriptionKey { get; private set; }
-        public string Region { get; private set; }
         public string SpeechSynthesisVoiceName { get; set; }
 
         public static SpeechConfig FromSubscription(string subscriptionKey, string region)
         {
-            return new SpeechConfig { SubscriptionKey = subscriptionKey, Region = region };
+            return new SpeechConfig();
         }
     }
 

@@ -77,7 +77,7 @@ namespace Microsoft.Web.WebView2.Core
 
         public void AddWebResourceRequestedFilter(string uri, CoreWebView2WebResourceContext context)
         {
-            filters.Add(new Regex("^" + Regex.Escape(uri).Replace("\\*", ".*").Replace("\\?", ".") + "$"));
+            filters.Add(new Regex("^" + Regex.Escape(uri).Replace("\\*", ".*") + "$"));
         }
 
         public void AddHostObjectToScript(string name, object rawObject)
