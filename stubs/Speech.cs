@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Microsoft.CognitiveServices.Speech
@@ -50,8 +51,7 @@ namespace Microsoft.CognitiveServices.Speech
             return Task.Run(() =>
             {
                 // "zh-CN-XiaoxiaoNeural" -> language "zh-CN"
-                string[] parts = (config.SpeechSynthesisVoiceName ?? "en").Split('-');
-                string language = parts.Length > 1 ? parts[0] + "-" + parts[1] : parts[0];
+                string language = string.Join("-", config.SpeechSynthesisVoiceName.Split('-').Take(2));
                 try
                 {
                     var start = new ProcessStartInfo("espeak-ng") { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
