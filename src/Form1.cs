@@ -21,7 +21,7 @@ namespace mwBigScrean
         }
         async private void initWebView()
         {
-            CoreWebView2EnvironmentOptions op = new CoreWebView2EnvironmentOptions("--disable-web-security --autoplay-policy=no-user-gesture-required", null, null);
+            CoreWebView2EnvironmentOptions op = new CoreWebView2EnvironmentOptions("--autoplay-policy=no-user-gesture-required", null, null);
             CoreWebView2Environment env =  await CoreWebView2Environment.CreateAsync(null, null , op);
            
             await this.webView21.EnsureCoreWebView2Async(env);
