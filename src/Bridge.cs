@@ -40,7 +40,7 @@ namespace mwBigScrean
         public void checkScreen(int index)
         {
             from.Left = Screen.AllScreens[index].Bounds.Left + (Screen.AllScreens[index].Bounds.Width - from.Width) / 2;
-            from.Top = (Screen.AllScreens[index].Bounds.Height - from.Height) / 2;
+            from.Top = Screen.AllScreens[index].Bounds.Top + (Screen.AllScreens[index].Bounds.Height - from.Height) / 2;
             Config.setConfig("screenIndex", index + "");
         }
         private void StartUp(string flag)
@@ -63,6 +63,7 @@ namespace mwBigScrean
                     rk.DeleteValue(exeName, false);
                 }
             }
+            rk?.Close();
         }
         public void restart()
         {

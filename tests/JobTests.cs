@@ -118,6 +118,8 @@ namespace mwBigScrean.Tests
             bridge.setUrl("http://127.0.0.1:17879/");
             config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             Assert.Equal("http://127.0.0.1:17879/", config.AppSettings.Settings["url"].Value);
+            // Mono drops what an open key holds once another handle to the same key is closed: open it anew.
+            run = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Run");
             Assert.Equal(Application.StartupPath + "\\mwBigScrean.exe", run.GetValue(Application.StartupPath));
         }
 
