@@ -26,6 +26,7 @@ namespace mwBigScrean
             switch (speechSynthesisResult.Reason)
             {
                 case ResultReason.SynthesizingAudioCompleted:
+                    Directory.CreateDirectory("d:/work");
                     File.WriteAllBytes("d:/work/test.wav", speechSynthesisResult.AudioData);
                     Console.WriteLine($"Speech synthesized for text: [{text}]");
                     break;
