@@ -10,10 +10,10 @@ namespace mwBigScrean
     [ComVisible(true)]
     public class Bridge
     {
-        Form1 from = null;
+        Form1 form = null;
         public Bridge(Form1 form1)
         {
-            this.from = form1;
+            this.form = form1;
         }
         public void alert(String message)
         {
@@ -39,8 +39,8 @@ namespace mwBigScrean
         }
         public void checkScreen(int index)
         {
-            from.Left = Screen.AllScreens[index].Bounds.Left + (Screen.AllScreens[index].Bounds.Width - from.Width) / 2;
-            from.Top = Screen.AllScreens[index].Bounds.Top + (Screen.AllScreens[index].Bounds.Height - from.Height) / 2;
+            form.Left = Screen.AllScreens[index].Bounds.Left + (Screen.AllScreens[index].Bounds.Width - form.Width) / 2;
+            form.Top = Screen.AllScreens[index].Bounds.Top + (Screen.AllScreens[index].Bounds.Height - form.Height) / 2;
             Config.setConfig("screenIndex", index + "");
         }
         private void StartUp(string flag)
